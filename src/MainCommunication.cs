@@ -246,7 +246,7 @@ namespace RenroRel
             }
             catch (Exception e)
             {
-                JalmenexLogging.LogErrorException(typeof(MainCommunication), nameof(FindDeviceAsync), CommonViewModel?.SelectedConfigurationToAdd?.Name, e.Message, e);
+                JalmenexLogging.LogErrorException(typeof(MainCommunication), nameof(ReadConfiguration), CommonViewModel?.SelectedConfigurationToAdd?.Name, e.Message, e);
                 // A bare throw rethrows the same exception with its original stack trace.
                 throw;
             }
