@@ -151,7 +151,6 @@ namespace CommonFileConfigurationCommunication.Communications
 
         public DeviceJalmenexCommunication(JalmenexSerialPortDeviceCommunicationSettings settings, string version, Bitmap onlineImage, Bitmap offlineImage, string additionalInfo, IDictionary<string, IDeviceService> services)
         {
-            Settings = settings;
             Version = version;
             OnlineImage = onlineImage;
             OfflineImage = offlineImage;
@@ -169,7 +168,6 @@ namespace CommonFileConfigurationCommunication.Communications
             }
         }
 
-        public JalmenexSerialPortDeviceCommunicationSettings Settings { get; }
         public string Version { get; }
         public Bitmap OnlineImage { get; }
         public Bitmap OfflineImage { get; }

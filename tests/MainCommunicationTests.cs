@@ -55,10 +55,10 @@ namespace RenroRel.Tests
         public async Task AutomaticModeFindsTheConfigurationByTheReportedName()
         {
             var device = await Find("5");
-            var settings = ((DeviceJalmenexCommunication)device.Communication).Settings;
+            var settings = (JalmenexSerialPortDeviceCommunicationSettings)device.Communication.GetServices().Values.OfType<ICommunicationRequiredService>().Single().Loader.CommunicationSettings;
 
+            Assert.IsType<DeviceJalmenexCommunication>(device.Communication);
             Assert.Equal(("TK-210 Thermostat", "Thermo", "5", "TEST"), (device.Name, device.Category, settings.Address, settings.SerialPort));
-            Assert.Same(settings, device.Communication.GetServices().Values.OfType<ICommunicationRequiredService>().Single().Loader.CommunicationSettings);
             Assert.Null(await Find("6"));
             Assert.Null(await Find("9"));
         }
