@@ -189,8 +189,7 @@ namespace RenroRel
                 if (device != null)
                 {
                     devices.Add(device);
-                    var scanNetworkAsyncProgress = new ScanNetworkAsyncProgress(device);
-                    progress.Report(scanNetworkAsyncProgress);
+                    progress.Report(new ScanNetworkAsyncProgress(device));
                 }
             }
 
